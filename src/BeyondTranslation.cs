@@ -12,7 +12,7 @@ internal static class BeyondTranslation {
  /// Plugin id looked up in Chainloader.PluginInfos; Install returns silently when that plugin is
  /// absent or has no instance.
  /// </summary>
- internal const string Guid="sample-modder.beyond";
+ internal const string Guid="brom8.beyond";
  private const string Language="Korean";const BindingFlags Static=BindingFlags.Static|BindingFlags.Public|BindingFlags.NonPublic|BindingFlags.DeclaredOnly;const BindingFlags Instance=BindingFlags.Public|BindingFlags.NonPublic|BindingFlags.Instance|BindingFlags.DeclaredOnly;
  /// <summary>
  /// The two steps have separate try blocks. A mismatch (-1) or an exception in Apply returns before
