@@ -24,15 +24,6 @@ namespace UnityEngine
                 item.transform.SetParent(null, false);
                 GameObject.roots.Remove(item);
             }
-            else if (target is Component component && !(target is Transform))
-            {
-                if (component is MonoBehaviour behaviour)
-                {
-                    if (component.gameObject.activeInHierarchy) behaviour.Send("OnDisable");
-                    behaviour.Send("OnDestroy");
-                }
-                component.gameObject.components.Remove(component);
-            }
             target.destroyed = true;
         }
     }
