@@ -34,9 +34,10 @@ var shown = "";
 for (var line = Console.ReadLine(); line != null; line = Console.ReadLine())
 {
     var keys = new List<KeyCode>();
-    if (line.StartsWith("click "))
+    var name = line.StartsWith("click ") ? line.Substring(6).Trim() : null;
+    if (name != null)
     {
-        if (!Engine.Click(line.Substring(6).Trim())) Console.WriteLine("[host] nothing active is named " + line.Substring(6).Trim());
+        if (!Engine.Click(name)) Console.WriteLine("[host] nothing active is named " + name);
     }
     else
     {
