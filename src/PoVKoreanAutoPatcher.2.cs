@@ -135,10 +135,11 @@ namespace PoVKoreanAutoPatcher {
   /// current file, so keys missing from the source survive.
   /// </summary>
   public static PatchResult Run(string sourceText,string seedText,string hashesText,string target,string state,string archive,string numericReviewed=""){var source=Parse(sourceText);if(source.Count==0)throw new InvalidDataException("영어 원문이 비어 있습니다.");var numeric=Parse(numericReviewed);var seed=Parse(seedText);var seedHashes=Parse(hashesText);var current=Read(target);var oldHashes=Read(Path.Combine(state,"source-hashes.tsv"));var previous=Read(Path.Combine(state,"last-applied.tsv"));string manualPath=Path.Combine(state,"manual.tsv");var manual=Read(manualPath);var result=new PatchResult();var review=new Dictionary<string,string>();var output=new Dictionary<string,string>(current,StringComparer.Ordinal);
-   // If a key was applied last run, any difference counts as a player edit. Otherwise a value is
+   // If a key was applied last run, any difference other than the English source counts as a
+   // player edit, so a file restored to English is patched again. Otherwise a value is
    // manual when it differs from both seed and source; with no seed row, a value equal to the
    // English source is not manual.
-   foreach(var pair in current){string old;if(previous.TryGetValue(pair.Key,out old)){if(old!=pair.Value)manual[pair.Key]=pair.Value;continue;}if(seed.TryGetValue(pair.Key,out old)&&old!=pair.Value&&(!source.ContainsKey(pair.Key)||source[pair.Key]!=pair.Value)){manual[pair.Key]=pair.Value;continue;}if(!seed.ContainsKey(pair.Key)){if(!source.ContainsKey(pair.Key)||source[pair.Key]!=pair.Value)manual[pair.Key]=pair.Value;}}
+   foreach(var pair in current){string old;if(previous.TryGetValue(pair.Key,out old)){if(old!=pair.Value&&(!source.ContainsKey(pair.Key)||source[pair.Key]!=pair.Value))manual[pair.Key]=pair.Value;continue;}if(seed.TryGetValue(pair.Key,out old)&&old!=pair.Value&&(!source.ContainsKey(pair.Key)||source[pair.Key]!=pair.Value)){manual[pair.Key]=pair.Value;continue;}if(!seed.ContainsKey(pair.Key)){if(!source.ContainsKey(pair.Key)||source[pair.Key]!=pair.Value)manual[pair.Key]=pair.Value;}}
    // Manual rows always win. They are flagged when the source changed since the last run or no
    // longer matches the seed's hash; a token mismatch replaces that reason.
    foreach(var pair in source){string key=pair.Key,newHash=Hash(pair.Value),translated=null,old;bool changed=oldHashes.TryGetValue(key,out old)&&old!=newHash;if(manual.TryGetValue(key,out translated)){output[key]=translated;result.Manual++;if(changed||seedHashes.TryGetValue(key,out old)&&old!=newHash)review[key]="수동 번역 검토\t"+pair.Value;if(!Valid(pair.Value,translated))review[key]="수동 번역 보호 기호 검토\t"+pair.Value;continue;}

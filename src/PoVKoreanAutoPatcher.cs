@@ -275,8 +275,8 @@ namespace PoVKoreanAutoPatcher
                     source.Append(' ');
                 source.Append(character);
             }
-            return source.ToString().Replace(" Pct", "").Replace(" Flat", "")
-                .Replace("Crit ", "Critical strike ").Replace("Crit", "Critical strike")
+            return Regex.Replace(source.ToString().Replace(" Pct", "").Replace(" Flat", "")
+                .Replace("Crit ", "Critical strike "), "Crit(?!ical strike)", "Critical strike")
                 .Replace("Dmg ", "Damage ").Replace("Dmg", "Damage")
                 .Replace("Spd ", "Speed ").Replace("Spd", "Speed")
                 .ToLowerInvariant();

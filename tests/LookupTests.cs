@@ -43,11 +43,12 @@ public class LookupTests
     public void FallbackStatNamesNeedKoreanTheExactEnglishAndTheirRebuiltMasteryName()
     {
         var lookup = new FallbackStatLookup(
-            Rows("@fallback.stat.AttackSpd_Flat", "공격 속도", "@fallback.stat.MasteryAxe2", "도끼 숙련", "@fallback.stat.MasterySword2", "검 숙련",
+            Rows("@fallback.stat.AttackSpd_Flat", "공격 속도", "@fallback.stat.MasteryAxe2", "도끼 숙련", "@fallback.stat.MasterySword2", "검 숙련", "@fallback.stat.MasteryCritChance2", "치명타 확률 숙련",
                 "@fallback.stat.Life_Flat", "Life", "@fallback.stat.Armour_Pct", "방어구 {0}", "@fallback.stat.Block_Pct", "막기 3"),
-            Rows("@fallback.stat.AttackSpd_Flat", "attack speed", "@fallback.stat.MasteryAxe2", "mastery axe2", "@fallback.stat.MasterySword2", "sword mastery 2",
+            Rows("@fallback.stat.AttackSpd_Flat", "attack speed", "@fallback.stat.MasteryAxe2", "mastery axe2", "@fallback.stat.MasterySword2", "sword mastery 2", "@fallback.stat.MasteryCritChance2", "mastery critical strike chance2",
                 "@fallback.stat.Life_Flat", "life", "@fallback.stat.Armour_Pct", "armour", "@fallback.stat.Block_Pct", "block 2"));
-        Assert.Equal(2, lookup.Count);
+        Assert.Equal(3, lookup.Count);
+        Assert.True(lookup.TryTranslate("MasteryCritChance2", "mastery critical strike chance2", "Korean", false, out _));
         Assert.True(lookup.TryTranslate("MasteryAxe2", "mastery axe2", "Korean", false, out var mastery));
         Assert.Equal("도끼 숙련", mastery);
         Assert.True(lookup.TryTranslate("AttackSpd_Flat", "attack speed", "korean", false, out _));

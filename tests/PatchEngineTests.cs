@@ -33,6 +33,11 @@ public class PatchEngineTests
         Assert.Equal("반가워", PatchEngine.Read(target)["@a"]);
         Assert.Equal("반가워", PatchEngine.Read(Path.Combine(state, "manual.tsv"))["@a"]);
         Assert.Equal(1, second.Manual);
+
+        File.WriteAllText(target, "@a\t반가워\n@b\tBye\n");
+        PatchEngine.Run(source, seed, hashes, target, state, Path.Combine(dir, "backups"));
+        Assert.Equal("잘 가", PatchEngine.Read(target)["@b"]);
+        Assert.False(PatchEngine.Read(Path.Combine(state, "manual.tsv")).ContainsKey("@b"));
     }
 
     [Fact]
