@@ -5,7 +5,7 @@
  * succeeds does it go on to BeyondTabletText.Install. Every failure is logged as a warning, never
  * rethrown.
  */
-using System; using System.Collections.Generic; using System.Reflection; using BepInEx; using BepInEx.Bootstrap; using BepInEx.Logging; using UnityEngine;
+using System; using System.Collections.Generic; using System.Reflection; using BepInEx; using BepInEx.Bootstrap; using BepInEx.Logging;
 namespace PoVKoreanAutoPatcher {
 internal static class BeyondTranslation {
  /// <summary>

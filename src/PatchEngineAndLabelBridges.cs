@@ -20,9 +20,6 @@ using BepInEx;
 using BepInEx.Bootstrap;
 using BepInEx.Logging;
 using HarmonyLib;
-using TMPro;
-using UnityEngine;
-using Object=UnityEngine.Object;
 
 namespace PoVKoreanAutoPatcher { internal static class NativePovUiBridge { internal const string Guid = "treextr.pov-ui"; private static ReviewedLabelLookup lookup; private static Func<string> readLanguage; private static FieldInfo raw; private static bool installed; public static void Install(Dictionary<string,string> ko,Dictionary<string,string> en,ManualLogSource log){
  // installed is set only after the patch succeeds, so an install that returned early can run again

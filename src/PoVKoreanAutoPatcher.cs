@@ -9,23 +9,14 @@
  * which ConvertWhole tries in that order.
  */
 using System;
-using System.Collections;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Reflection.Emit;
-using System.Runtime.ExceptionServices;
-using System.Security.Cryptography;
-using System.Runtime.InteropServices;
 using System.Text;
 using System.Text.RegularExpressions;
-using BepInEx;
-using BepInEx.Configuration;
 using BepInEx.Logging;
 using HarmonyLib;
-using TMPro;
-using UnityEngine;
 
 namespace PoVKoreanAutoPatcher
 {
@@ -367,8 +358,8 @@ namespace PoVKoreanAutoPatcher
                 // If Patch throws, the catch logs the exception type, and the static fields stay
                 // unset, so nothing changes.
                 new Harmony("korean.pov.autopatcher.fallbackstats").Patch(fallback, postfix:
-                    new HarmonyMethod((typeof(NativeFallbackBridge).GetMethod("AfterFallback",
-                        BindingFlags.Static | BindingFlags.NonPublic))));
+                    new HarmonyMethod(typeof(NativeFallbackBridge).GetMethod("AfterFallback",
+                        BindingFlags.Static | BindingFlags.NonPublic)));
                 statNames = values;
                 raw = rawField;
                 readLanguage = getLanguage;
@@ -397,8 +388,7 @@ namespace PoVKoreanAutoPatcher
                 if (!statNames.TryGetValue(Convert.ToInt32(__0), out name) ||
                     !lookup.Matches(name, __result)) return;
                 // Raw is read on every call, so switching it in the game takes effect at once.
-                var raw = (bool)NativeFallbackBridge.raw.GetValue(null);
-                if (raw) return;
+                if ((bool)raw.GetValue(null)) return;
                 string translated;
                 if (lookup.TryTranslate(name, __result, readLanguage(), false, out translated))
                     __result = translated;

@@ -4,10 +4,7 @@
  * method, or returns false with target left null.
  */
 using System;
-using System.Collections.Concurrent;
 using System.Reflection;
-using BepInEx.Logging;
-using HarmonyLib;
 
 namespace PoVKoreanAutoPatcher;
 
