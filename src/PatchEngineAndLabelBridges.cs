@@ -33,11 +33,11 @@ namespace PoVKoreanAutoPatcher { internal static class NativePovUiBridge { inter
   MethodInfo target; if(!PovUiContract.TrySelect(type,out target)){log.LogWarning("PoV UI 번역 연결을 생략합니다. 문구 함수 선언이 달라 원문을 유지합니다.");return;}
   // The language owner type is searched across every loaded assembly, because it need not live in
   // the plugin's assembly.
-  Assembly lanassembly=AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(a=>a.GetType("PassiveTree.L",false)!=null);
-  System.Type lan=lanassembly==null?null:lanassembly.GetType("PassiveTree.L",false);
+  Assembly localizationAssembly=AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(a=>a.GetType("PassiveTree.L",false)!=null);
+  System.Type localization=localizationAssembly==null?null:localizationAssembly.GetType("PassiveTree.L",false);
   const BindingFlags flags=BindingFlags.Public|BindingFlags.Static|BindingFlags.NonPublic;
-  MethodInfo language=lan==null?null:lan.GetMethod("CurrentLanguage",flags,null,Type.EmptyTypes,null);
-  FieldInfo rawField=lan==null?null:lan.GetField("Raw",flags);
+  MethodInfo language=localization==null?null:localization.GetMethod("CurrentLanguage",flags,null,Type.EmptyTypes,null);
+  FieldInfo rawField=localization==null?null:localization.GetField("Raw",flags);
   // These checks make the later steps valid: CreateDelegate to Func<string> needs a static,
   // parameterless method returning string, and the postfix unboxes Raw as bool.
   if(language==null||!language.IsStatic||language.ReturnType!=typeof(string)||language.ContainsGenericParameters||rawField==null||!rawField.IsStatic||rawField.FieldType!=typeof(bool)){log.LogWarning("PoV UI 번역 연결을 생략합니다. 언어 조회 선언이 달라 원문을 유지합니다.");return;}
@@ -100,7 +100,7 @@ namespace PoVKoreanAutoPatcher {
   /// skipped, and an empty value is allowed. An empty key or a second tab throws, and a repeated
   /// key is tolerated only with an identical value.
   /// </summary>
-  public static Dictionary<string,string> Parse(string text){var r=new Dictionary<string,string>(StringComparer.Ordinal);foreach(string raw in text.Replace("\r\n","\n").Split('\n')){string x=raw.TrimStart('\uFEFF');if(x.Length==0||x.StartsWith("#"))continue;int i=x.IndexOf('\t');if(i<0)continue;string k=x.Substring(0,i),v=x.Substring(i+1);if(k.Length==0||v.IndexOf('\t')>=0)throw new InvalidDataException("잘못된 탭 구분: "+k);if(r.ContainsKey(k)){if(r[k]!=v)throw new InvalidDataException("내용이 다른 중복 키: "+k);continue;}r.Add(k,v);}return r;}
+  public static Dictionary<string,string> Parse(string text){var rows=new Dictionary<string,string>(StringComparer.Ordinal);foreach(string raw in text.Replace("\r\n","\n").Split('\n')){string line=raw.TrimStart('\uFEFF');if(line.Length==0||line.StartsWith("#"))continue;int tab=line.IndexOf('\t');if(tab<0)continue;string key=line.Substring(0,tab),value=line.Substring(tab+1);if(key.Length==0||value.IndexOf('\t')>=0)throw new InvalidDataException("잘못된 탭 구분: "+key);if(rows.ContainsKey(key)){if(rows[key]!=value)throw new InvalidDataException("내용이 다른 중복 키: "+key);continue;}rows.Add(key,value);}return rows;}
   /// <summary>
   /// A missing file reads as an empty dictionary, as on a first run.
   /// </summary>

@@ -91,7 +91,7 @@ namespace PoVKoreanAutoPatcher
                 exact[pair.Key] = destinationText;
                 // Shape also fills numbers with the numeric parts taken out of the key, and the
                 // numeric table is built only when there is at least one.
-                var numberedName = ReferenceTextShape.Shape(pair.Key, out var numbers);
+                var numberedSource = ReferenceTextShape.Shape(pair.Key, out var numbers);
                 if (numbers.Count > 0)
                 {
                     var usable = true;
@@ -113,10 +113,10 @@ namespace PoVKoreanAutoPatcher
                     {
                         // Several sources can share one shape, and if their marked translations
                         // differ the set grows past one and the shape is dropped later.
-                        if (!numericPairs.TryGetValue(numberedName, out var translations))
+                        if (!numericPairs.TryGetValue(numberedSource, out var translations))
                         {
                             translations = new HashSet<string>(StringComparer.Ordinal);
-                            numericPairs[numberedName] = translations;
+                            numericPairs[numberedSource] = translations;
                         }
                         translations.Add(numberedDestination);
                     }
@@ -422,7 +422,7 @@ namespace PoVKoreanAutoPatcher
                     .FirstOrDefault(a => a.GetType("PassiveTree.UI.ItemTooltip", false) != null);
                 var tooltip = assembly == null ? null :
                     assembly.GetType("PassiveTree.UI.ItemTooltip", false);
-                var L = assembly == null ? null : assembly.GetType("PassiveTree.L", false);
+                var localization = assembly == null ? null : assembly.GetType("PassiveTree.L", false);
                 const BindingFlags flags = BindingFlags.Static | BindingFlags.Instance |
                     BindingFlags.Public | BindingFlags.NonPublic;
                 // Static and instance Show methods are all counted, and anything but exactly one
@@ -437,7 +437,7 @@ namespace PoVKoreanAutoPatcher
                 }
                 var show = allShows[0];
                 var parameters = show.GetParameters();
-                id = L == null ? null : L.GetMethod("Id",
+                id = localization == null ? null : localization.GetMethod("Id",
                     BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic,
                     null, new[] { typeof(string), typeof(string) }, null);
                 if (!show.IsStatic || show.ReturnType != typeof(void) || parameters.Length != 2 ||
@@ -527,11 +527,11 @@ namespace PoVKoreanAutoPatcher
                 // with the text.
                 if (receiver && next < code.Count)
                 {
-                    var text = code[next].operand as FieldInfo;
-                    font = code[next].opcode == OpCodes.Ldfld && text != null &&
-                        text.Name == "F" &&
-                        text.DeclaringType.FullName == "PassiveTree.UI.ItemTooltip+Sheet" &&
-                        text.FieldType == typeof(float);
+                    var size = code[next].operand as FieldInfo;
+                    font = code[next].opcode == OpCodes.Ldfld && size != null &&
+                        size.Name == "F" &&
+                        size.DeclaringType.FullName == "PassiveTree.UI.ItemTooltip+Sheet" &&
+                        size.FieldType == typeof(float);
                 }
                 // A callvirt to Sheet.Line with exactly this parameter list and a TextMeshProUGUI
                 // result must come within the 16 instructions after the literal.
