@@ -155,7 +155,7 @@ namespace PoVKoreanAutoPatcher
                     });
                 }
             }
-            // As at 67, a shape with more than one marked translation is left out.
+            // Like a source with several translations, a shape with several marked translations is left out.
             foreach (var pair in numericPairs.Where(x => x.Value.Count == 1))
                 numeric[pair.Key] = pair.Value.First();
         }
@@ -180,7 +180,7 @@ namespace PoVKoreanAutoPatcher
             foreach (var pattern in patterns)
             {
                 // Lower-scoring patterns are skipped once a better one has matched. A lower match
-                // seen earlier is discarded at 147 when a higher one succeeds, and equal scores
+                // seen earlier is cleared from the set when a higher one succeeds, and equal scores
                 // pile up in the set.
                 if (pattern.Score < best) continue;
                 var match = pattern.Regex.Match(text);
@@ -509,7 +509,7 @@ namespace PoVKoreanAutoPatcher
                     position + 1 < code.Count && code[position + 1].opcode == OpCodes.Ldarg_0;
                 // This is the alternative shape: the Sheet comes from the same field, on a type
                 // nested in ItemTooltip, loaded through local 0 before and after the literal. The
-                // font-size load then moves to position+3. This result replaces the one from 393.
+                // font-size load then moves to position+3. This result replaces the default shape's.
                 if (position >= 2 && position + 3 < code.Count &&
                     code[position - 2].opcode == OpCodes.Ldloc_0 &&
                     code[position - 1].opcode == OpCodes.Ldfld &&
