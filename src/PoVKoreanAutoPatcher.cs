@@ -266,8 +266,8 @@ namespace PoVKoreanAutoPatcher
                     source.Append(' ');
                 source.Append(character);
             }
-            return Regex.Replace(source.ToString().Replace(" Pct", "").Replace(" Flat", "")
-                .Replace("Crit ", "Critical strike "), "Crit(?!ical strike)", "Critical strike")
+            return source.ToString().Replace(" Pct", "").Replace(" Flat", "")
+                .Replace("Crit", "Critical strike")
                 .Replace("Dmg ", "Damage ").Replace("Dmg", "Damage")
                 .Replace("Spd ", "Speed ").Replace("Spd", "Speed")
                 .ToLowerInvariant();
